@@ -1,0 +1,23 @@
+namespace Valtanix.Data
+{
+	/// <summary>
+	/// All the saving modes which modulates how and when the <see cref="IDataProvider"/> will save data in <see cref="IFormatter.Properties"/>
+	/// </summary>
+	public enum SavingMode
+	{
+		/// <summary>
+		/// Saving only changed properties, when they change propert <see cref="IDataProvider.PropertyDataUpdated"/> is called 
+		/// </summary>
+		Minimal,
+
+		/// <summary>
+		/// Saving only changed formatters and its properties, when the current <see cref="IFormatter"/> changes propert <see cref="IDataProvider.DataUpdated"/> is called 
+		/// </summary>
+		Aggresive,
+
+		/// <summary>
+		/// Never saving automatically and data must be saved manually using the <see cref="IDataProvider"/> <see cref="IDataProvider.SaveAll"/> methods
+		/// </summary>
+		ManualOnly
+	}
+}
