@@ -384,6 +384,9 @@ namespace Valtanix.Data
             }
 
             SetProperties(dataContainerPropertyData);
+            // Loaded properties get the same change handlers as created ones.
+            DetachSaveEvents();
+            AttachSaveEvents();
             return true;
         }
 
@@ -424,8 +427,8 @@ namespace Valtanix.Data
                     Log.InfoFormat("Changing dataContainerKey for Property '{0}' from '{1}' to '{2}' based on change in config.", key, dataContainerConfig.key, currentConfig);
                 }
 
-                // Converters are indexed by version: with 3 converters and Version 1, converters 0
-                // to 2 run and Version becomes 3.
+                // Converters are indexed by version: with 3 converters and Version 1, converters 1
+                // and 2 run and Version becomes 3.
                 if (propertyConfig != null && propertyConfig.converters != null && propertyConfig.converters.Count > propertyData.Version)
                 {
                     UpdatePropertyFormat(propertyConfig.converters, propertyData);
@@ -521,7 +524,7 @@ namespace Valtanix.Data
         private void UpdatePropertyFormat(List<string> converters, PropertyData propertyData)
         {
             ISmartProperty propertyValue = propertyData.Property;
-            for (int i = (int)propertyData.Version - 1; i < converters.Count; i++)
+            for (int i = (int)propertyData.Version; i < converters.Count; i++)
             {
                 if (!(ReflectionUtility.CreateInstance(converters[i]) is ISmartPropertyConverter converter))
                 {

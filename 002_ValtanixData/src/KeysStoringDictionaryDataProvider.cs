@@ -61,9 +61,9 @@ namespace Valtanix.Data
 			isAllKeysDirty = false;
 
 			allKeys = new HashSet<string>();
-			// A missing entry reads as an empty string, and splitting that yields one empty key.
+			// A missing entry reads as an empty string, which gives no keys.
 			allKeys.UnionWith(GetString(CreateProfileString(GetMetadataKey())).Split(metaSeparators,
-				StringSplitOptions.None));
+				StringSplitOptions.RemoveEmptyEntries));
 		}
 
 		/// <summary>

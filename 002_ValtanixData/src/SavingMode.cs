@@ -6,9 +6,9 @@ namespace Valtanix.Data
 	public enum SavingMode
 	{
 		/// <summary>
-		/// Saving only changed properties, when they change propert <see cref="IDataProvider.PropertyDataUpdated"/> is called 
+		/// Saving the whole container only when the application is paused and when it quits
 		/// </summary>
-		Minimal,
+		Lazy,
 
 		/// <summary>
 		/// Saving only changed formatters and its properties, when the current <see cref="IFormatter"/> changes propert <see cref="IDataProvider.DataUpdated"/> is called 

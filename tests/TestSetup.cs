@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts from the host's reset with a fresh PlayerPrefs file; Restart is a new start
+/// of the program over the same file.
+/// </summary>
+public abstract class EngineTest : IDisposable
+{
+    protected readonly string PrefsPath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
+
+    protected EngineTest()
+    {
+        Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", PrefsPath);
+        Host.Reset();
+    }
+
+    protected static void Restart()
+    {
+        Host.Reset();
+    }
+
+    public void Dispose()
+    {
+        Host.Reset();
+        File.Delete(PrefsPath);
+    }
+}
