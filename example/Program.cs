@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The engine's part for the project's starts: a Unity game has no Main, so this one loads the
-/// scene, runs the frames and feeds the input. "data" runs the data library's short example.
+/// scene, runs the frames and feeds the input. "data" and "store" run the short examples of the two libraries.
 /// </summary>
 public static class Program
 {
@@ -16,8 +16,11 @@ public static class Program
             case "data":
                 DataExample.Run();
                 return 0;
+            case "store":
+                StoreExample.Run();
+                return 0;
             default:
-                Console.Error.WriteLine("Unknown start '" + start + "'. Use: data");
+                Console.Error.WriteLine("Unknown start '" + start + "'. Use: data, store");
                 return 1;
         }
     }

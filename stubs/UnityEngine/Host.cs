@@ -32,6 +32,9 @@ namespace UnityEngine
         private static readonly object NextFrame = new object();
         private static float fixedTimeLeft;
 
+        /// <summary>Where WWW sends its requests: the network unless the host sets a handler.</summary>
+        public static System.Net.Http.HttpMessageHandler HttpHandler;
+
         /// <summary>The URLs that Application.OpenURL was asked to open.</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
 
@@ -544,6 +547,7 @@ namespace UnityEngine
                 messages.Clear();
             }
             OpenedUrls.Clear();
+            HttpHandler = null;
             Resources.Clear();
             PlayerPrefs.Forget();
             Physics2D.Clear();

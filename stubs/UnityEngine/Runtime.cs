@@ -266,7 +266,6 @@ namespace UnityEngine
     /// <summary>A real HTTP request: GET without data, POST with it. A yield waits until it is done.</summary>
     public class WWW : CustomYieldInstruction, IDisposable
     {
-        private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         private readonly Task task;
 
         public bool isDone { get; private set; }
@@ -289,6 +288,8 @@ namespace UnityEngine
         {
             try
             {
+                HttpMessageHandler handler = Host.HttpHandler;
+                using var client = new HttpClient(handler ?? new HttpClientHandler(), handler == null) { Timeout = TimeSpan.FromSeconds(10) };
                 HttpResponseMessage response = postData == null
                     ? await client.GetAsync(url).ConfigureAwait(false)
                     : await client.PostAsync(url, new ByteArrayContent(postData)).ConfigureAwait(false);

@@ -1,0 +1,8 @@
+namespace Valtanix.Data {
+
+    /// <summary>
+    /// Generic data that an IGenericDataProvider holds by path.
+    /// </summary>
+    public class Container {
+    }
+}
