@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The engine's part for the project's starts: a Unity game has no Main, so this one loads the
-/// scene, runs the frames and feeds the input. "data" and "store" run the short examples of the two libraries.
+/// scene, runs the frames and feeds the input. "game", the default, plays a short session; "data"
+/// and "store" run the short examples of the two libraries.
 /// </summary>
 public static class Program
 {
@@ -19,8 +20,11 @@ public static class Program
             case "store":
                 StoreExample.Run();
                 return 0;
+            case "game":
+                GameExample.Run();
+                return 0;
             default:
-                Console.Error.WriteLine("Unknown start '" + start + "'. Use: data, store");
+                Console.Error.WriteLine("Unknown start '" + start + "'. Use: game, data, store");
                 return 1;
         }
     }

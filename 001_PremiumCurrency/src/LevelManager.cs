@@ -172,6 +172,8 @@ public class LevelManager : MonoBehaviour {
     yield return CameraAdjustManager.Instance.AnimateCamera(
         _oldLevelElementsParent, Vector2.zero, _currentLevel.EndPosition, currentPortal);
 
+    yield return SkinIntersitial.SkinChecking();
+
     yield return _startGamePortal.RotatePortalOnEnter();
 
     OnNextLevelLoaded();

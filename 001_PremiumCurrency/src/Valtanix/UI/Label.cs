@@ -1,0 +1,9 @@
+namespace Valtanix.UI
+{
+    /// <summary>
+    /// A UI text.
+    /// </summary>
+    public class Label : UnityEngine.UI.Text
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Valtanix.UI
+{
+    /// <summary>
+    /// A UI slider.
+    /// </summary>
+    public class Slider : UnityEngine.UI.Slider
+    {
+    }
+}
