@@ -5,7 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// Frames the orthographic camera on a level: from its bottom to its top, and the width the level
-/// uses (the menu view's width around both ends), with a margin. The fall triggers follow each
+/// uses (the menu view's width around both ends), with a margin. The camera is placed by its local
+/// position, so a shake of its parent does not move the framing. The fall triggers follow each
 /// change of the camera.
 /// </summary>
 public class CameraAdjustManager : MonoBehaviour {
@@ -30,7 +31,7 @@ public class CameraAdjustManager : MonoBehaviour {
   }
 
   private void Awake() {
-    _menuPosition = _mainCamera.transform.position;
+    _menuPosition = _mainCamera.transform.localPosition;
     _menuSize = _mainCamera.orthographicSize;
   }
 
@@ -51,7 +52,7 @@ public class CameraAdjustManager : MonoBehaviour {
     Vector3 parentStart = oldLevelParent.position;
     Vector2 shift = bottom - (Vector2) reachedPortal.transform.position;
     Vector3 parentEnd = parentStart + new Vector3(shift.x, shift.y, 0f);
-    Vector3 cameraStart = _mainCamera.transform.position;
+    Vector3 cameraStart = _mainCamera.transform.localPosition;
     float sizeStart = _mainCamera.orthographicSize;
     Vector3 cameraEnd;
     float sizeEnd;
@@ -84,7 +85,7 @@ public class CameraAdjustManager : MonoBehaviour {
   }
 
   private void SetCamera(Vector3 position, float size) {
-    _mainCamera.transform.position = position;
+    _mainCamera.transform.localPosition = position;
     _mainCamera.orthographicSize = size;
     _placeColliders.Adjust();
   }

@@ -4,7 +4,7 @@ using UnityEngine;
 #pragma warning disable 0649
 
 /// <summary>
-/// Shakes its own transform for a short time, then puts it back exactly where it was. A shake
+/// Shakes its own transform for a short time, then puts it back exactly where it was. A Shake
 /// during a shake starts over from that same place.
 /// </summary>
 public class CameraShake : MonoBehaviour {
