@@ -41,12 +41,10 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool isPlaying { get; private set; }
-        public int playCount { get; private set; }
 
         public void Play()
         {
             isPlaying = true;
-            playCount++;
         }
     }
 

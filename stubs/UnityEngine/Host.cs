@@ -366,7 +366,6 @@ namespace UnityEngine
         /// <summary>Runs one frame of the given length in unscaled seconds.</summary>
         public static void Frame(float deltaTime = 1f / 60f)
         {
-            Time.unscaledDeltaTime = deltaTime;
             Time.deltaTime = deltaTime * Time.timeScale;
 
             Each("Start", b => !b.started && (b.started = true));
@@ -433,7 +432,6 @@ namespace UnityEngine
             pendingDestroy.Clear();
 
             Time.time += Time.deltaTime;
-            Time.unscaledTime += deltaTime;
             Time.realtimeSinceStartup += deltaTime;
             Time.frameCount++;
         }

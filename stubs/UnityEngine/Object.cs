@@ -203,7 +203,6 @@ namespace UnityEngine
         public Transform transform { get; private set; }
         public string tag { get; set; } = "Untagged";
         public bool activeSelf { get; internal set; } = true;
-        public int layer { get; set; }
 
         public bool activeInHierarchy
         {
@@ -254,11 +253,6 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return components.Where(c => !c.destroyed).OfType<T>().ToArray();
         }
 
         public T GetComponentInChildren<T>()
@@ -399,11 +393,6 @@ namespace UnityEngine
             Host.Invoke(this, methodName, time, repeatRate);
         }
 
-        public void Invoke(string methodName, float time)
-        {
-            Host.Invoke(this, methodName, time, 0f);
-        }
-
         public void CancelInvoke()
         {
             Host.CancelInvoke(this, null);
@@ -412,11 +401,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName)
         {
             Host.CancelInvoke(this, methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 
