@@ -49,6 +49,36 @@ public class NeverReadyProvider : PlayerPrefsDataProvider
     }
 }
 
+/// <summary>Tells of data that another instance of the app wrote, and counts the saves of one property.</summary>
+public class WatchedPrefsProvider : PlayerPrefsDataProvider
+{
+    public static WatchedPrefsProvider Instance;
+    public static int PropertySaves;
+    private event Action dataUpdated;
+
+    public WatchedPrefsProvider()
+    {
+        Instance = this;
+    }
+
+    public override event Action DataUpdated
+    {
+        add { dataUpdated += value; }
+        remove { dataUpdated -= value; }
+    }
+
+    public void RaiseDataUpdated()
+    {
+        dataUpdated?.Invoke();
+    }
+
+    public override void SaveProperty(string key, Action<bool> callback)
+    {
+        PropertySaves++;
+        base.SaveProperty(key, callback);
+    }
+}
+
 public class DataTests : EngineTest
 {
     private const string DictionaryKind = "Valtanix.Data.DictionaryContainerFormatter";
@@ -289,6 +319,23 @@ public class DataTests : EngineTest
         Assert.False(PlayerPrefs.HasKey("coins"));
     }
 
+    [Fact]
+    public void PropertiesBeingSetFromStorageAreNotSavedBack()
+    {
+        var data = Start(Container(SavingMode.Aggresive, Storing(DictionaryKind, SerializationFormat.Json, typeof(WatchedPrefsProvider))));
+        var coins = data.GetProperty<int>("coins", 1);
+        coins.Value = 2;
+        PlayerPrefs.SetString("coins", PlayerPrefs.GetString("coins").Replace("\"value\":2", "\"value\":5"));
+        int saves = WatchedPrefsProvider.PropertySaves;
+
+        WatchedPrefsProvider.Instance.RaiseDataUpdated();
+
+        Assert.Equal(5, coins.Value);
+        Assert.Equal(saves, WatchedPrefsProvider.PropertySaves);
+        coins.Value = 6;
+        Assert.Equal(saves + 1, WatchedPrefsProvider.PropertySaves);
+    }
+
     [Theory]
     [InlineData(DictionaryKind, SerializationFormat.Json)]
     [InlineData(DictionaryKind, SerializationFormat.Binary)]
@@ -359,22 +406,15 @@ public class DataTests : EngineTest
     [Fact]
     public void DataExampleCountsUpOverTwoRuns()
     {
-        var output = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(output);
-        try
+        string output = Output(() =>
         {
             DataExample.Run();
             Restart();
             DataExample.Run();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
+        });
 
-        Assert.Contains("counter saved: 1", output.ToString());
-        Assert.Contains("counter saved: 2", output.ToString());
-        Assert.Contains("profiles: main", output.ToString());
+        Assert.Contains("counter saved: 1", output);
+        Assert.Contains("counter saved: 2", output);
+        Assert.Contains("profiles: main", output);
     }
 }

@@ -477,21 +477,13 @@ public class GameTests : EngineTest
     [Fact]
     public void GameExamplePlaysASessionAndASecondRunResumes()
     {
-        var output = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(output);
-        try
+        string[] lines = Output(() =>
         {
             GameExample.Run();
             Restart();
             GameExample.Run();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
+        }).Split('\n');
 
-        string[] lines = output.ToString().Split('\n');
         Assert.Contains(lines, l => l.StartsWith("Diamond collected, gone: True | level 1, DIAMONDS 1"));
         Assert.Contains(lines, l => l.StartsWith("Continued after the video: popup shown False, time scale 1"));
         Assert.Contains(lines, l => l.StartsWith("Started") && l.Contains("| level 2"));

@@ -258,20 +258,9 @@ public class StoreTests : EngineTest
     [Fact]
     public void StoreExamplePrintsEachEvent()
     {
-        var output = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(output);
-        try
-        {
-            Host.HttpHandler = new ValidationServer();
-            StoreExample.Run();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
+        Host.HttpHandler = new ValidationServer();
+        string text = Output(StoreExample.Run);
 
-        string text = output.ToString();
         Assert.Contains("inventory: 2 products", text);
         Assert.Contains("purchase failed: coins_100", text);
         Assert.Contains("validation refused: coins_100", text);

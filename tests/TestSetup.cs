@@ -24,6 +24,23 @@ public abstract class EngineTest : IDisposable
         Host.Reset();
     }
 
+    /// <summary>What the run prints to the console.</summary>
+    protected static string Output(Action run)
+    {
+        var output = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(output);
+        try
+        {
+            run();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+
     public void Dispose()
     {
         Host.Reset();
