@@ -109,13 +109,11 @@ namespace UnityEngine
                     CopyFields(from, (Component)pair.Value, map);
                 }
             }
-            Vector3 localPosition = clone.transform.localPosition;
             clone.transform.SetParentInternal(parent);
-            clone.transform.localPosition = localPosition;
-            if (place)
+            if (place || parent == null)
             {
-                clone.transform.position = position;
-                clone.transform.rotation = rotation;
+                clone.transform.position = place ? position : source.transform.position;
+                clone.transform.rotation = place ? rotation : source.transform.rotation;
             }
             if (clone.activeInHierarchy)
             {
