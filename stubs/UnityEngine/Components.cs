@@ -10,7 +10,6 @@ namespace UnityEngine
     /// <summary>An orthographic camera looking down z; the aspect follows the Screen.</summary>
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
 
         public float aspect
@@ -157,21 +156,19 @@ namespace UnityEngine
 
     public struct ContactPoint2D
     {
-        public Vector2 point;
         public Vector2 normal;
     }
 
     public class Collision2D
     {
-        public Collision2D(Collider2D other, Vector2 point, Vector2 normal)
+        public Collision2D(Collider2D other, Vector2 normal)
         {
             collider = other;
-            contacts = new[] { new ContactPoint2D { point = point, normal = normal } };
+            contacts = new[] { new ContactPoint2D { normal = normal } };
         }
 
         public Collider2D collider { get; private set; }
         public ContactPoint2D[] contacts { get; private set; }
-        public GameObject gameObject { get { return collider.gameObject; } }
     }
 
     public static class Physics2D

@@ -398,14 +398,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (entry.Rate > 0f)
-                {
-                    entry.NextTime += entry.Rate;
-                }
-                else
-                {
-                    invokes.Remove(entry);
-                }
+                entry.NextTime += entry.Rate;
                 Call(entry.Owner, entry.Method);
             }
 
@@ -482,8 +475,8 @@ namespace UnityEngine
             {
                 return;
             }
-            SendMessage(a.gameObject, "OnCollisionEnter2D", new Collision2D(b, a.transform.position, normal));
-            SendMessage(b.gameObject, "OnCollisionEnter2D", new Collision2D(a, a.transform.position, -normal));
+            SendMessage(a.gameObject, "OnCollisionEnter2D", new Collision2D(b, normal));
+            SendMessage(b.gameObject, "OnCollisionEnter2D", new Collision2D(a, -normal));
         }
 
         public static void Pause(bool paused)
