@@ -33,6 +33,12 @@ public class JsonTests
         }
     }
 
+    public class Marker
+    {
+        public string Name;
+        public Point Position;
+    }
+
     [Fact]
     public void DictionaryGoesThereAndBack()
     {
@@ -65,5 +71,11 @@ public class JsonTests
 
         var back = Json.DeserializeFromString<List<Point>>("[\"5|6\"]");
         Assert.Equal(6, back[0].Y);
+
+        var markers = Json.DeserializeFromString<List<Marker>>(Json.SerializeToString(new List<Marker> {
+            new Marker { Name = "none" }, new Marker { Name = "set", Position = new Point { X = 7, Y = 8 } } }));
+        Assert.Null(markers[0].Position);
+        Assert.Equal("set", markers[1].Name);
+        Assert.Equal(8, markers[1].Position.Y);
     }
 }

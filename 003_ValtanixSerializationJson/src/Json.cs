@@ -46,6 +46,9 @@ namespace Valtanix.Serialization.Json {
             }
 
             public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) {
+                if (reader.TokenType == JsonToken.Null) {
+                    return null;
+                }
                 var value = (ICustomJsonSerialization)(existingValue ?? Activator.CreateInstance(objectType, true));
                 value.DeserializeFromJson(JToken.Load(reader).ToString(Formatting.None));
                 return value;
