@@ -26,7 +26,8 @@ public static class GameExample
     {
         scene = GameScene.Load();
         Host.Run(0.2f);
-        Say("Started, main menu shown: " + IsShown("MainMenu") + ", video ready: " + PluginManager.IsAnyVideoAdAvaileable("VIDEO"));
+        Say("Started, main menu shown: " + IsShown("MainMenu") + ", video ready: " + PluginManager.IsAnyVideoAdAvaileable("VIDEO")
+            + ", skin worn: " + scene.SlimeSprite.sprite.name);
 
         scene.StartSlider.value = 0.5f;
         scene.StartSlider.value = 1f;

@@ -417,13 +417,23 @@ public class GameTests : EngineTest
 
         Restart();
         Load();
+        Assert.True(scene.Skins[1].Purchased);
+        Assert.Equal("SkinRed", scene.SlimeSprite.sprite.name);
         StartGame();
         Assert.Equal("2", scene.LevelText.text);
         Assert.Equal(portal, EndPortal().transform.position);
         Assert.Equal("0", scene.Diamonds.text);
         Assert.Equal(((int)portal.y + 4).ToString(), scene.Platforms.text);
-        scene.SkinButton.Initialize(scene.Skins[1]);
-        Assert.True(scene.Skins[1].Purchased);
+        CurrencyManager.IncrementCurrency("DIAMONDS", 1);
+        ReachPortal();
+        Host.Run(1.2f);
+        Assert.False(Shown("SkinPopup"));
+
+        scene.SkinButtons[0].TrySelectSkin();
+        Host.Quit();
+        Restart();
+        Load();
+        Assert.Equal("SkinGreen", scene.SlimeSprite.sprite.name);
     }
 
     [Fact]

@@ -53,9 +53,8 @@ public class SkinButton : AutoInitMonoBehaviour
 
         _skin.Load();
 
-        // The selected skin is stored as the sprite's GetHashCode, which is not a stable value
-        // between runs, so a stored selection may not match after a restart.
-        if (PlayerPrefs.GetInt("SELECTED_SKIN", 0) == _skin.SkinSprite.GetHashCode() && _skin.Purchased)
+        // The selected skin is stored as the sprite's name, which stays the same between runs.
+        if (PlayerPrefs.GetString("SELECTED_SKIN", "") == _skin.SkinSprite.name && _skin.Purchased)
         {
             _playerSkin.UpdateSkin(_skin);
         }
@@ -70,7 +69,7 @@ public class SkinButton : AutoInitMonoBehaviour
     {
         if (_skin.TrySelectOrBuySkin())
         {
-            PlayerPrefs.SetInt("SELECTED_SKIN", _skin.SkinSprite.GetHashCode());
+            PlayerPrefs.SetString("SELECTED_SKIN", _skin.SkinSprite.name);
             _playerSkin.UpdateSkin(_skin);
             _buyButton.SetActive(!_skin.Purchased);
             _selectButton.SetActive(_skin.Purchased);
