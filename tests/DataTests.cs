@@ -99,7 +99,7 @@ public class DataTests : EngineTest
         return new DataContainerConfig { key = "test", uniqueDataIdentifier = "test", savingMode = mode, storingConfigHistory = history.ToList() };
     }
 
-    /// <summary>A DataManager over one container, beside the shipped one that Core starts.</summary>
+    /// <summary>A DataManager over one container, beside the shipped one that Core starts and whose profiles it shares.</summary>
     private static DataManager Start(DataContainerConfig container, Action<DataManager> beforeInitialize = null)
     {
         if (!Core.IsInitialized)
@@ -108,6 +108,7 @@ public class DataTests : EngineTest
         }
         var config = ScriptableObject.CreateInstance<DataConfig>();
         config.defaultDataContainerKey = container.key;
+        config.internalContainerKey = "internal";
         config.dataContainers.Add(container);
         var data = new DataManager();
         beforeInitialize?.Invoke(data);
@@ -229,6 +230,27 @@ public class DataTests : EngineTest
         Restart();
         Core.Initialize();
         Assert.Equal(new[] { "main", "second" }, Core.Data.Profiles.GetProfilesKeys());
+    }
+
+    [Fact]
+    public void ProfilesOfADictionaryContainerKeepTheirOwnValues()
+    {
+        var container = Container(SavingMode.Aggresive, Storing(DictionaryKind));
+        container.CurrentDataStoringConfig.enableProfileSupport = true;
+        string corrupted = null;
+        var data = Start(container, d => d.DataFormatError += key => corrupted = key);
+        Core.Data.Profiles.CreateProfile("second");
+        var coins = data.GetProperty<int>("coins", 0);
+        coins.Value = 3;
+
+        data.SwitchProfile("second");
+        coins.Value = 5;
+        Assert.Contains("\"value\":5", PlayerPrefs.GetString("a_coins"));
+        data.SwitchProfile("main");
+        Assert.Equal(3, coins.Value);
+        data.SwitchProfile("second");
+        Assert.Equal(5, coins.Value);
+        Assert.Null(corrupted);
     }
 
     [Fact]
@@ -358,17 +380,32 @@ public class DataTests : EngineTest
             "\"Valtanix.SmartProperty`1[[System.Int32, System.Private.CoreLib]], ValtanixData\",\"value\":42},\"version\":0}");
 
         Assert.Equal(42, Start(Container(SavingMode.Aggresive, Storing(DictionaryKind))).GetProperty<int>("coins", 0).Value);
+
+        Restart();
+        PlayerPrefs.SetString("dict_formatter_meta_internal", "coreDataProfiles");
+        PlayerPrefs.SetString("coreDataProfiles", "{\"$type\":\"Valtanix.Data.PropertyData, Assembly-CSharp\",\"property\":{\"$type\":" +
+            "\"Valtanix.SmartProperty`1[[System.Collections.Generic.List`1[[Valtanix.Data.Profile, Assembly-CSharp]], System.Private.CoreLib]], ValtanixData\"," +
+            "\"value\":[{\"$type\":\"Valtanix.Data.Profile, Assembly-CSharp\",\"key\":\"main\",\"dataIdentifier\":null}," +
+            "{\"$type\":\"Valtanix.Data.Profile, Assembly-CSharp\",\"key\":\"old\",\"dataIdentifier\":\"a\"}]},\"version\":0}");
+        Core.Initialize();
+        Assert.Equal(new[] { "main", "old" }, Core.Data.Profiles.GetProfilesKeys());
+        Core.Data.Profiles.CreateProfile("third");
+        Assert.Contains("\"third\"", PlayerPrefs.GetString("coreDataProfiles"));
     }
 
     [Theory]
-    [InlineData(DictionaryKind)]
-    [InlineData(StringKind)]
-    public void DeletedPropertiesAreGoneFromPropertiesAndStorage(string formatter)
+    [InlineData(DictionaryKind, SavingMode.Aggresive)]
+    [InlineData(DictionaryKind, SavingMode.ManualOnly)]
+    [InlineData(StringKind, SavingMode.Aggresive)]
+    [InlineData(StringKind, SavingMode.ManualOnly)]
+    public void DeletedPropertiesAreGoneFromPropertiesAndStorage(string formatter, SavingMode mode)
     {
-        var container = Container(SavingMode.Aggresive, Storing(formatter));
+        var container = Container(mode, Storing(formatter));
         var data = Start(container);
         data.GetProperty<int>("a", 0).Value = 1;
         data.GetProperty<int>("b", 0).Value = 2;
+        data.GetProperty<int>("c", 0).Value = 3;
+        data.Save("test");
 
         data.DeleteProperty("a");
         Assert.Equal(-1, data.GetTemporaryProperty("a", -1).Value);
@@ -378,10 +415,21 @@ public class DataTests : EngineTest
         Assert.Equal(-1, data.GetProperty("a", -1).Value);
         Assert.Equal(2, data.GetProperty("b", -1).Value);
 
-        data.DeleteAllProperties("test");
-        Host.Quit();
+        data.DeleteProperty("b");
+        data.GetProperty("c", -1).Value = 4;
+        data.SaveProperty("c");
         Restart();
-        Assert.Equal(-1, Start(container).GetProperty("b", -1).Value);
+        data = Start(container);
+        Assert.Equal(-1, data.GetProperty("b", -1).Value);
+        Assert.Equal(4, data.GetProperty("c", -1).Value);
+
+        data.DeleteAllProperties("test");
+        data.GetProperty("d", 0).Value = 5;
+        data.SaveProperty("d");
+        Restart();
+        data = Start(container);
+        Assert.Equal(-1, data.GetProperty("c", -1).Value);
+        Assert.Equal(5, data.GetProperty("d", -1).Value);
     }
 
     [Fact]

@@ -79,10 +79,20 @@ namespace Valtanix.Data
 				}
 			}
 
+			/// <summary>
+			/// A former name that stands as a generic argument is replaced by the class's name.
+			/// </summary>
 			public override Type BindToType(string assemblyName, string typeName)
 			{
 				Type type;
-				return formerNames.Value.TryGetValue(typeName + "," + assemblyName, out type) ? type : base.BindToType(assemblyName, typeName);
+				if (formerNames.Value.TryGetValue(typeName + "," + assemblyName, out type))
+				{
+					return type;
+				}
+
+				string name = formerNames.Value.Aggregate(typeName.Replace(" ", string.Empty), (current, former) =>
+					current.Replace("[" + former.Key + "]", "[" + former.Value.FullName + "," + former.Value.Assembly.GetName().Name + "]"));
+				return base.BindToType(assemblyName, name);
 			}
 		}
 
@@ -169,12 +179,12 @@ namespace Valtanix.Data
 			Provider.SwitchProfile(profileIdentifier);
 		}
 
-		public void Delete(string key)
+		public virtual void Delete(string key)
 		{
 			Provider.Delete(key);
 		}
 
-		public void DeleteAll()
+		public virtual void DeleteAll()
 		{
 			Provider.DeleteAll();
 		}

@@ -54,6 +54,16 @@ namespace Valtanix.Data
 		{
 			RemoveExistingKey(key);
 			base.DeleteProfileKey(key);
+			SetAllKeys();
+		}
+
+		/// <summary>
+		/// The key list is stored per profile, so it is read again for the new one.
+		/// </summary>
+		public override void SwitchProfile(string profileIdentifier)
+		{
+			base.SwitchProfile(profileIdentifier);
+			allKeys = null;
 		}
 
 		protected void LoadAllKeys()

@@ -138,6 +138,24 @@ namespace Valtanix.Data
 			});
 		}
 
+		/// <summary>
+		/// The provider's keys are this container's chunks, so a property is deleted from the
+		/// cache and the chunks are written again from it.
+		/// </summary>
+		public override void Delete(string key)
+		{
+			if (((cache != null && cache.Count > 0) || TryLoadAll()) && cache.Remove(key))
+			{
+				SaveAll(cache, true, null);
+			}
+		}
+
+		public override void DeleteAll()
+		{
+			cache = new Dictionary<string, PropertyData>();
+			base.DeleteAll();
+		}
+
 		private bool TryLoadAll()
 		{
 			Provider.LoadAll();
