@@ -66,12 +66,16 @@ public class GameTests : EngineTest
         Assert.True(Core.IsInitialized);
         Assert.Equal(1, PlayerPrefs.GetInt("LEVEL_NUMBER"));
         Assert.Equal(6f, PlayerPrefs.GetFloat("LEVEL_END_Y"));
+        Assert.NotEqual(0f, PlayerPrefs.GetFloat("LEVEL_END_X"));
         Assert.True(PlayerPrefs.GetInt("LEVEL_DIAMOND_COUNT") >= 2);
         Assert.Equal("0", scene.Diamonds.text);
         Assert.Equal("10", scene.Platforms.text);
         Assert.True(Shown("MainMenu"));
         Assert.False(Shown("HUD"));
         Assert.True(PluginManager.IsAnyVideoAdAvaileable("VIDEO"));
+
+        UnityEngine.Object.Instantiate(scene.LevelManager);
+        Assert.Same(scene.LevelManager, LevelManager.Instance);
     }
 
     [Fact]
@@ -80,7 +84,7 @@ public class GameTests : EngineTest
         Load();
         StartGame();
 
-        Assert.Equal(new Vector3(0f, 6f, 0f), EndPortal().transform.position);
+        Assert.Equal(new Vector3(PlayerPrefs.GetFloat("LEVEL_END_X"), 6f, 0f), EndPortal().transform.position);
         int levelObjects = scene.Level.childCount;
         Assert.Equal(1 + PlayerPrefs.GetInt("LEVEL_DIAMOND_COUNT"), levelObjects);
         Assert.Equal(3f, scene.Camera.transform.localPosition.y, 3);
@@ -247,6 +251,14 @@ public class GameTests : EngineTest
         Assert.False(Shown("PlatformPopup"));
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(new Vector2(0f, 20f), scene.Slime.GetComponent<Rigidbody2D>().velocity);
+
+        Host.Run(0.1f);
+        Host.Trigger(scene.SlimeCollider, scene.FallTriggers[2].GetComponent<Collider2D>());
+        scene.PlatformPopup.ContinueGame();
+        UnityEngine.Object.Destroy(scene.PlatformPopup.gameObject);
+        Host.Frame();
+        Host.Frame();
+        Assert.Equal("14", scene.Platforms.text);
     }
 
     [Fact]
@@ -293,6 +305,15 @@ public class GameTests : EngineTest
         CurrencyManager.IncrementCurrency("PLATFORMS", 1);
         Host.Run(3f);
 
+        Assert.False(scene.StuckObject.activeSelf);
+
+        CurrencyManager.DecrementCurrency("PLATFORMS", 1);
+        CurrencyManager.Save();
+        Host.Run(1f);
+        scene.Pause.StartPause();
+        scene.Pause.RestartLevel();
+        CurrencyManager.IncrementCurrency("PLATFORMS", 1);
+        Host.Run(3f);
         Assert.False(scene.StuckObject.activeSelf);
     }
 

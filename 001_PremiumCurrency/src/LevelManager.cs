@@ -46,17 +46,18 @@ public class LevelManager : MonoBehaviour {
 
   private void Awake() {
     Application.targetFrameRate = 120;
-    if (instance != null) Destroy(gameObject);
+    if (instance != null && instance != this) {
+      Destroy(gameObject);
+      return;
+    }
     instance = this;
 
     // Goes through the setter, so the label and the stored number refresh on startup.
     LevelNumber = PlayerPrefs.GetInt("LEVEL_NUMBER", 1);
+    // Set before a first level is generated, which places the portal and diamonds by it.
+    _cameraBorder = CameraAdjustManager.Instance.MainCamera.ViewportToWorldPoint(Vector2.one).x;
     _currentLevel = LevelData.LoadLevel();
     if (_currentLevel == null) GenerateLevel();
-  }
-
-  private void Start() {
-    _cameraBorder = CameraAdjustManager.Instance.MainCamera.ViewportToWorldPoint(Vector2.one).x;
   }
 
   private void OnDestroy() {

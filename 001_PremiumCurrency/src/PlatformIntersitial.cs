@@ -53,6 +53,7 @@ public class PlatformIntersitial : AutoInitMonoBehaviour
     void OnDestroy()
     {
         PremiumCurrency.CurrencyManager.DeregisterCurrencyValueListener("PLATFORMS", OnValueChanged);
+        PluginManager.VideoWatchedWithSuccessEvent -= AdShown;
     }
 
     public static void PlayerFallen()
@@ -67,8 +68,9 @@ public class PlatformIntersitial : AutoInitMonoBehaviour
         if (PluginManager.IsAnyVideoAdAvaileable("VIDEO"))
         {
             PluginManager.ShowVideoForCoin("VIDEO");
-            // The handler is added after ShowVideoForCoin is called, and AdShown removes it, so it
-            // runs once per ad.
+            // The handler is added after ShowVideoForCoin is called, once even when an earlier ad
+            // closed without success, and AdShown removes it, so it runs once per ad.
+            PluginManager.VideoWatchedWithSuccessEvent -= AdShown;
             PluginManager.VideoWatchedWithSuccessEvent += AdShown;
         }
         else
@@ -147,10 +149,13 @@ public class PlatformIntersitial : AutoInitMonoBehaviour
 
     private void OnValueChanged(int value)
     {
-        // Each change to zero or below starts a new check. A check that is already running is not
-        // stopped, so repeated zero updates can leave more than one running.
+        // Each change to zero or below starts a new check in place of one that is already running.
         if (value <= 0)
         {
+            if (_stuckCheckingCoroutine != null)
+            {
+                StopCoroutine(_stuckCheckingCoroutine);
+            }
             _stuckCheckingCoroutine = StartCoroutine(StuckChecking());
         }
         else if (_stuckCheckingCoroutine != null)

@@ -53,6 +53,7 @@ public class Portal : AudioPlayer {
       transform.localScale = Vector3.Lerp(Vector3.zero, Vector3.one, i * 2f);
       yield return null;
     }
+    transform.localScale = Vector3.one;
   }
 
   public IEnumerator ClosePortalOnEnter() {
