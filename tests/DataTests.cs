@@ -209,6 +209,21 @@ public class DataTests : EngineTest
         data.Save("test");
         Assert.Equal(3, stored("a"));
         Assert.Equal(4, stored("b"));
+
+        container.serializeOnThread = true;
+        data = Start(container);
+        data.GetProperty<int>("a", 0).Value = 5;
+        data.GetProperty<int>("b", 0).Value = 6;
+        data.SaveProperty("a");
+        Host.Frame(1.1f);
+        Host.Frame();
+        data.SaveProperty("b");
+        for (int i = 0; i < 200 && !PlayerPrefs.GetString("b").Contains("\"value\":6"); i++)
+        {
+            System.Threading.Thread.Sleep(5);
+            Host.Frame(0.1f);
+        }
+        Assert.Contains("\"value\":6", PlayerPrefs.GetString("b"));
     }
 
     [Fact]
@@ -311,7 +326,7 @@ public class DataTests : EngineTest
         data.Save("test");
 
         Restart();
-        Assert.Equal(2, Start(Container(SavingMode.ManualOnly, older, legacy, Storing(DictionaryKind))).GetProperty<int>("coins", 0).Value);
+        Assert.Equal(2, Start(Container(SavingMode.ManualOnly, older, legacy, Storing("Gone.Formatter"), Storing(DictionaryKind))).GetProperty<int>("coins", 0).Value);
     }
 
     [Fact]
@@ -328,6 +343,15 @@ public class DataTests : EngineTest
 
         Assert.Equal("test", corrupted);
         Assert.Equal("not a property", PlayerPrefs.GetString("coins"));
+
+        Restart();
+        PlayerPrefs.DeleteKey("dict_formatter_meta_test");
+        data = Start(Container(SavingMode.Aggresive, Storing(StringKind)));
+        data.GetProperty<int>("gems", 1).Value = 2;
+        data.DeleteProperty("gems");
+        PlayerPrefs.SetString("chunk_test_0", "not a container");
+        data.GetProperty<int>("gems", 1).Value = 3;
+        Assert.Equal("not a container", PlayerPrefs.GetString("chunk_test_0"));
     }
 
     [Fact]
@@ -363,6 +387,7 @@ public class DataTests : EngineTest
     [InlineData(DictionaryKind, SerializationFormat.Binary)]
     [InlineData(StringKind, SerializationFormat.Json)]
     [InlineData(StringKind, SerializationFormat.Binary)]
+    [InlineData("Valtanix.Data.PlayerPrefsDataProvider", SerializationFormat.Json)]
     public void EachFormatAndContainerKindBringsAPropertyBack(string formatter, SerializationFormat format)
     {
         var container = Container(SavingMode.Aggresive, Storing(formatter, format));

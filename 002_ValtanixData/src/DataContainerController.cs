@@ -270,14 +270,14 @@ namespace Valtanix.Data
         }
 
         /// <summary>
-        /// Falls back to the default container when the configured provider is unavailable and sets
-        /// IsFallbackProvider so callers can tell.
+        /// Falls back to the default container when the configured provider is unavailable or the
+        /// formatter gives no container, and sets IsFallbackProvider so callers can tell.
         /// </summary>
         private void CreateDataContainer()
         {
             DataStoringConfig providerConfig = dataContainerConfig.CurrentDataStoringConfig;
             DataContainer container = CreateDataContainer(dataContainerConfig.uniqueDataIdentifier, providerConfig);
-            if (!container.IsAvailable)
+            if (container == null || !container.IsAvailable)
             {
                 container = CreateDefaultDataContainer(dataContainerConfig.uniqueDataIdentifier);
                 IsFallbackProvider = true;
@@ -471,15 +471,15 @@ namespace Valtanix.Data
         }
 
         /// <summary>
-        /// Picks the container class by the interfaces of the formatter type; a formatter with
-        /// neither interface gives null.
+        /// Picks the container class by the interfaces of the formatter type; a formatter type that
+        /// is not found, or has neither interface, gives null.
         /// </summary>
         private DataContainer CreateDataContainer(
             string uniqueDataIdentifier,
             DataStoringConfig dataStoringConfig)
         {
             Type dataFormatterType = ReflectionUtility.GetType(dataStoringConfig.formatterTypeName);
-            if (string.IsNullOrEmpty(dataStoringConfig.formatterTypeName))
+            if (dataFormatterType == null)
             {
                 Log.Error("Invalid formatter type. Check Data Config's Data Storing Config and Storing Config History of each provider.");
                 return null;

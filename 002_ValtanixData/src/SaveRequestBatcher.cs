@@ -103,14 +103,20 @@ namespace Valtanix.Data
 		/// </summary>
 		private void SaveBatchedRequests(bool isImmediate)
 		{
+			// The requests of this save are taken out of the lists, so requests batched while it is
+			// under way wait for the next one.
+			var savePropertyCalls = new Dictionary<PropertyData, List<Action<PropertyData, bool>>>(batchedSavePropertyCalls);
+			var saveContainerCalls = new List<Action<bool>>(batchedSaveContainerCalls);
+			batchedSavePropertyCalls.Clear();
+			batchedSaveContainerCalls.Clear();
 			// If container save occurs, do not process others, save all
-			if (batchedSaveContainerCalls.Count > 0)
+			if (saveContainerCalls.Count > 0)
 			{
 				Log.InfoFormat("Executing batched save call for container '{0}'", dataContainerController.Key);
 				dataContainerController.FilterAndSavePropertiesInternal(isImmediate, result =>
 				{
 					// Call all property callbacks
-					foreach (var pair in batchedSavePropertyCalls)
+					foreach (var pair in savePropertyCalls)
 					{
 						foreach (var call in pair.Value)
 						{
@@ -121,25 +127,23 @@ namespace Valtanix.Data
 						}
 					}
 					// Call all container save callbacks
-					foreach (var call in batchedSaveContainerCalls)
+					foreach (var call in saveContainerCalls)
 					{
 						if (call != null)
 						{
 							call(result);
 						}
 					}
-					batchedSaveContainerCalls.Clear();
-					batchedSavePropertyCalls.Clear();
 				});
 			}
 			// Save only selected properties
 			else
 			{
-				Log.InfoFormat("Executing batched save call for '{0}' {1} in container '{2}'", batchedSavePropertyCalls.Count, batchedSavePropertyCalls.Count == 1 ? "property" : "properties", dataContainerController.Key);
-				dataContainerController.SaveProperties(batchedSavePropertyCalls.Keys, isImmediate, result =>
+				Log.InfoFormat("Executing batched save call for '{0}' {1} in container '{2}'", savePropertyCalls.Count, savePropertyCalls.Count == 1 ? "property" : "properties", dataContainerController.Key);
+				dataContainerController.SaveProperties(savePropertyCalls.Keys, isImmediate, result =>
 				{
 					// Call all callbacks
-					foreach (var pair in batchedSavePropertyCalls)
+					foreach (var pair in savePropertyCalls)
 					{
 						foreach (var call in pair.Value)
 						{
@@ -148,9 +152,6 @@ namespace Valtanix.Data
 							call(pair.Key, result);
 						}
 					}
-					// The lists are cleared only in the completion callback, so requests added
-					// before it fires are answered and cleared together.
-					batchedSavePropertyCalls.Clear();
 				});
 			}
 		}

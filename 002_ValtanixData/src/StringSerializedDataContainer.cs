@@ -76,10 +76,14 @@ namespace Valtanix.Data
 		public override void SaveProperties(Dictionary<string, PropertyData> propertiesData, bool forceSynchronousSerialization, Action<bool> callback)
 		{
 			// Loads stored data first so merging the changed properties does not wipe the
-			// unchanged ones.
-			if (cache == null || cache.Count == 0)
+			// unchanged ones; stored data that can't be read is not written over.
+			if ((cache == null || cache.Count == 0) && !TryLoadAll())
 			{
-				TryLoadAll();
+				if (callback != null)
+				{
+					callback(false);
+				}
+				return;
 			}
 
 			foreach (var pair in propertiesData)
@@ -106,9 +110,13 @@ namespace Valtanix.Data
 
 		public override void SaveProperty(PropertyData propertyData, bool forceSynchronousSerialization, Action<PropertyData, bool> callback)
 		{
-			if (cache == null || cache.Count == 0)
+			if ((cache == null || cache.Count == 0) && !TryLoadAll())
 			{
-				TryLoadAll();
+				if (callback != null)
+				{
+					callback(propertyData, false);
+				}
+				return;
 			}
 
 			// The cache is changed before serializing, so it keeps the new value even if
