@@ -17,6 +17,7 @@ public class PMConsentBinding : MonoBehaviour {
 			isConsentVisible = true;
 			AndroidJavaClass javaClassConsent = new AndroidJavaClass("com.valvitix.webview.WebViewConsent");
 			javaClassConsent.CallStatic("Show", consentUrl, timeout);
+			javaClassConsent.Dispose();
 		}
 
 	}
@@ -25,6 +26,7 @@ public class PMConsentBinding : MonoBehaviour {
 	{
 		AndroidJavaClass javaClassConsent = new AndroidJavaClass("com.valvitix.webview.WebViewConsent");
 		javaClassConsent.CallStatic("SetInitialPopup", isInitial);
+		javaClassConsent.Dispose();
 	}
 
 	//------------------------------------------------------------------------------
