@@ -260,7 +260,7 @@ namespace Valtanix.Data
             // Collects keys into a list first because RemoveProperty changes
             // properties.PropertyData while it would be enumerated.
             var propertyDataInContainer = properties.PropertyData
-                .Where((arg1, arg2) => dataContainerConfig.key == arg1.Value.CurrentDataContainerKey).Select((arg1, arg2) => arg1.Key).ToList();
+                .Where(pair => dataContainerConfig.key == pair.Value.CurrentDataContainerKey).Select(pair => pair.Key).ToList();
 
             foreach (string propertyKey in propertyDataInContainer)
             {
@@ -281,7 +281,7 @@ namespace Valtanix.Data
             {
                 container = CreateDefaultDataContainer(dataContainerConfig.uniqueDataIdentifier);
                 IsFallbackProvider = true;
-                Log.ErrorFormat("Data provider '{0}' is unavailable. Data dataContainerKey '{1}' will use default data dataContainerKey", 
+                Log.ErrorFormat("Data provider '{0}' is unavailable. Data container '{1}' will use default data container", 
                     providerConfig.providerTypeName, dataContainerConfig.key);
             }
 
@@ -349,14 +349,14 @@ namespace Valtanix.Data
 
         private void DataContainerOnDataUpdated()
         {
-            if (!dataContainer.TryLoadAll(out Dictionary<string, PropertyData> playerPrefsSavedProperties))
+            if (!dataContainer.TryLoadAll(out Dictionary<string, PropertyData> savedProperties))
             {
                 isDataCorrupted = true;
                 DataFormatError?.Invoke(Key);
                 return;
             }
 
-            SetProperties(playerPrefsSavedProperties);
+            SetProperties(savedProperties);
         }
 
         /// <summary>
@@ -372,7 +372,7 @@ namespace Valtanix.Data
                 return false;
             }
 
-            // First initialization or new data dataContainerKey that is not initialized yet
+            // First initialization or new data container that is not initialized yet
             if (dataContainerPropertyData == null || dataContainerPropertyData.Count == 0)
             {
                 // try load previous data and convert data to the new format
@@ -424,7 +424,7 @@ namespace Valtanix.Data
                 if (currentConfig.key != dataContainerConfig.key)
                 {
                     propertyData.LoadingDataContainerKey = propertyData.RequestDataContainerKey = currentConfig.key;
-                    Log.InfoFormat("Changing dataContainerKey for Property '{0}' from '{1}' to '{2}' based on change in config.", key, dataContainerConfig.key, currentConfig);
+                    Log.InfoFormat("Changing container for Property '{0}' from '{1}' to '{2}' based on change in config.", key, dataContainerConfig.key, currentConfig);
                 }
 
                 // Converters are indexed by version: with 3 converters and Version 1, converters 1

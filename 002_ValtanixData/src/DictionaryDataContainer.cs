@@ -48,8 +48,8 @@ namespace Valtanix.Data
 		public override bool TryLoad(string key, out PropertyData propertyData)
 		{
 			Provider.Load(key);
-			string playerPrefsContainerStringData = containerFormatter.PullData(key);
-			return TryDeserialize(playerPrefsContainerStringData, out propertyData);
+			string serializedPropertyData = containerFormatter.PullData(key);
+			return TryDeserialize(serializedPropertyData, out propertyData);
 		}
 		
 		public override void SaveAll(Dictionary<string, PropertyData> propertiesData, bool forceSynchronousSerialization, Action<bool> callback)
