@@ -13,7 +13,7 @@ public class SkinButton : AutoInitMonoBehaviour
     [SerializeField]
     private GameObject _selectButton;
     [SerializeField]
-    private UnityEngine.UI.Image _skinImage;
+    private Image _skinImage;
     [SerializeField]
     private Label _priceLabel;
 

@@ -180,17 +180,17 @@ public class SwipePlatform : MonoBehaviour
         var pointsCount = _points.Count * 2;
         var points = new Vector2[pointsCount];
 
-        for (var i = 1; i < this._points.Count; i++)
+        for (var i = 1; i < _points.Count; i++)
         {
-            var dir = ((Vector2) (this._points[i] - this._points[i - 1])).normalized;
+            var dir = ((Vector2) (_points[i] - _points[i - 1])).normalized;
             var normal = new Vector2(-dir.y, dir.x) * 0.05f;
             var normalReversed = new Vector2(dir.y, -dir.x) * 0.05f;
 
-            points[(i - 1)] = (Vector2) this._points[(i - 1)] + normal;
-            points[pointsCount - 1 - (i - 1)] = (Vector2) this._points[(i - 1)] + normalReversed;
+            points[i - 1] = (Vector2) _points[i - 1] + normal;
+            points[pointsCount - 1 - (i - 1)] = (Vector2) _points[i - 1] + normalReversed;
 
-            points[i] = (Vector2) this._points[i] + normal;
-            points[pointsCount - 1 - i] = (Vector2) this._points[i] + normalReversed;
+            points[i] = (Vector2) _points[i] + normal;
+            points[pointsCount - 1 - i] = (Vector2) _points[i] + normalReversed;
 
         }
 
