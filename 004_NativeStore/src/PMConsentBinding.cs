@@ -34,14 +34,11 @@ public class PMConsentBinding : MonoBehaviour {
 	public static void ShowConsent(string consentUrl, float timeout) {
 
 		//android
-		string os = string.Empty;
+		string os = "Android";
 
-		os = "Android";
-
-		string url = consentUrl;
 		// Parameters are joined with '&', so consentUrl must already carry a query; e.g. "...?v=1"
 		// gains "&lang=English&device=phone&width=1080&height=1920&os=Android".
-		consentUrl = url + "&lang=" + Application.systemLanguage + "&device=" + (PMNativeUtils.IsTablet() ? "tablet" : "phone") + "&width=" + Screen.width + "&height=" + Screen.height + "&os=" + os;
+		consentUrl = consentUrl + "&lang=" + Application.systemLanguage + "&device=" + (PMNativeUtils.IsTablet() ? "tablet" : "phone") + "&width=" + Screen.width + "&height=" + Screen.height + "&os=" + os;
 
 
 
