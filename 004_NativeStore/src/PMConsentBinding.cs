@@ -38,7 +38,7 @@ public class PMConsentBinding : MonoBehaviour {
 
 		// Parameters are joined with '&', so consentUrl must already carry a query; e.g. "...?v=1"
 		// gains "&lang=English&device=phone&width=1080&height=1920&os=Android".
-		consentUrl = consentUrl + "&lang=" + Application.systemLanguage + "&device=" + (PMNativeUtils.IsTablet() ? "tablet" : "phone") + "&width=" + Screen.width + "&height=" + Screen.height + "&os=" + os;
+		consentUrl += "&lang=" + Application.systemLanguage + "&device=" + (PMNativeUtils.IsTablet() ? "tablet" : "phone") + "&width=" + Screen.width + "&height=" + Screen.height + "&os=" + os;
 
 
 
